@@ -127,7 +127,8 @@ namespace EvroFen
         {
             // Copies each realm's two files into BACKUP_PATH, one task per realm in parallel, and
             // blocks until all tasks end. File.Copy without overwrite throws if the target exists;
-            // waiting on the continuation does not rethrow task exceptions.
+            // the continuation rethrows a failed task's exception, so Install stops before
+            // ApplyResources.
             var paths = ListAllRealmPaths(true);
 
             //Instantiate a queue object to put the tasks into while they are still running
@@ -153,7 +154,7 @@ namespace EvroFen
             }
 
             //After all tasks from the queue are complete, the application will move forward. This effectively makes the application await asynchronous methods
-            Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (c) => {Logging.Log($"Backup of hotfix files complete."); }).Wait();
+            Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (c) => { Task.WaitAll(c); Logging.Log($"Backup of hotfix files complete."); }).Wait();
         }
         public static bool BackupExists()
         {
@@ -163,8 +164,8 @@ namespace EvroFen
         public static void RevertToBackup()
         {
             // Copies the backups back with overwrite. The continuation deletes the whole backup
-            // folder only after all restore tasks have ended, and that deletion lets Install run
-            // again.
+            // folder only after all restore tasks have succeeded, and that deletion lets Install
+            // run again; a failed restore is rethrown and keeps the folder.
             var paths = ListAllRealmPaths(true);
 
             //Instantiate a queue object to put the tasks into while they are still running
@@ -187,7 +188,7 @@ namespace EvroFen
             }
 
             //After all tasks from the queue are complete, the application will move forward. This effectively makes the application await asynchronous methods
-            Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (c) => { Logging.Log("Uninstallation complete. All backup files are restored."); Directory.Delete(BACKUP_PATH, true); }).Wait();
+            Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (c) => { Task.WaitAll(c); Logging.Log("Uninstallation complete. All backup files are restored."); Directory.Delete(BACKUP_PATH, true); }).Wait();
         }
 
         public static void ApplyResources(string version)
@@ -216,7 +217,7 @@ namespace EvroFen
             }
 
             //After all tasks from the queue are complete, the application will move forward. This effectively makes the application await asynchronous methods
-            Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (c) => { Logging.Log("All Hotfix files have been applied"); }).Wait();
+            Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (c) => { Task.WaitAll(c); Logging.Log("All Hotfix files have been applied"); }).Wait();
         }
 
         private static void ApplyResourcesToRealm(string realm, string version)

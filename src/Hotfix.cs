@@ -97,9 +97,17 @@ namespace EvroFen
             }
 
             // The backup must finish before ApplyResources overwrites the files. ApplyResources
-            // gets the unpadded major.minor that its switch expects.
-            FileManager.Backup();
-            FileManager.ApplyResources($"{v.FileMajorPart}.{v.FileMinorPart}");
+            // gets the unpadded major.minor that its switch expects. Both throw when a realm fails.
+            try
+            {
+                FileManager.Backup();
+                FileManager.ApplyResources($"{v.FileMajorPart}.{v.FileMinorPart}");
+            }
+            catch(AggregateException e)
+            {
+                error = "The hotfix files could not be backed up or applied: " + e.Flatten().InnerExceptions[0].Message;
+                Logging.Log(error);
+            }
    
         }
 
@@ -107,7 +115,15 @@ namespace EvroFen
         {
             if(FileManager.BackupExists())
             {
-                FileManager.RevertToBackup();
+                try
+                {
+                    FileManager.RevertToBackup();
+                }
+                catch(AggregateException e)
+                {
+                    error = "The backup files could not be restored: " + e.Flatten().InnerExceptions[0].Message;
+                    Logging.Log(error);
+                }
             }
             else
             {
@@ -118,17 +134,22 @@ namespace EvroFen
         private bool MSPatchInstalled()
         {
             var installed = false;
-            ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT HotFixID FROM Win32_QuickFixEngineering");
-
-            foreach (ManagementObject quickFix in searcher.Get())
+            using (ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT HotFixID FROM Win32_QuickFixEngineering"))
+            using (ManagementObjectCollection quickFixes = searcher.Get())
             {
-                // Both keys exist in msPatches, so hotFixIds is always set here.
-                msPatches.TryGetValue(dotNetv48 ? "48" : "non48", out string[] hotFixIds);
-                if (hotFixIds.Contains(quickFix["HotFixID"].ToString()))
+                foreach (ManagementObject quickFix in quickFixes)
                 {
-                    Logging.Log("Required Microsoft hotfix found. Continuing with hotfix installation");
-                    installed = true;
-                    break;
+                    using (quickFix)
+                    {
+                        // Both keys exist in msPatches, so hotFixIds is always set here.
+                        msPatches.TryGetValue(dotNetv48 ? "48" : "non48", out string[] hotFixIds);
+                        if (hotFixIds.Contains(quickFix["HotFixID"].ToString()))
+                        {
+                            Logging.Log("Required Microsoft hotfix found. Continuing with hotfix installation");
+                            installed = true;
+                            break;
+                        }
+                    }
                 }
             }
             return installed;

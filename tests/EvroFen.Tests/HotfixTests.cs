@@ -35,6 +35,29 @@ namespace EvroFen.Tests
             }
         }
 
+        // Runs the job in a new current folder holding an appliance as Mono reads D:\NorsaNo\: the
+        // realm folder NorsaNo0, an empty version file (build 0.0), and a folder where the realm's
+        // Global.asax.vb goes (Mono names it "NorsaNo0\Global.asax.vb" beside the realm), so that
+        // backing up, patching or restoring the realm fails.
+        private static void InBrokenAppliance(Action job)
+        {
+            var previous = Directory.GetCurrentDirectory();
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            Directory.SetCurrentDirectory(folder);
+            try
+            {
+                Directory.CreateDirectory(@"D:\NorsaNo\/NorsaNo0");
+                Directory.CreateDirectory(@"D:\NorsaNo\/NorsaNo0\Global.asax.vb");
+                File.WriteAllText(@"D:\NorsaNo\NorsaNo0\bin\MFC.WebApp.NorsaNo.dll", "");
+                job();
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(previous);
+                Directory.Delete(folder, true);
+            }
+        }
+
         [Fact]
         public void PrerequisitesRefuseOldFrameworkAndMissingRollup()
         {
@@ -70,13 +93,37 @@ namespace EvroFen.Tests
 
             Assert.Equal(1, Run(528040, null, "-override", out output));
             Assert.Contains("This is not a NorsaNo IdP appliance. Could not find IdP version file.", output);
+
+            // A realm whose files can't be backed up or patched fails the install.
+            InBrokenAppliance(() =>
+            {
+                Assert.Equal(1, Run(528040, null, "-override", out output));
+                Assert.Contains("The hotfix files could not be backed up or applied: ", output);
+                Assert.Throws<AggregateException>(() => FileManager.ApplyResources("9.3"));
+            });
         }
 
         [Fact]
-        public void UninstallWithoutBackupNamesTheBackupPath()
+        public void UninstallWithoutBackupNamesTheBackupPathAndAFailedRestoreKeepsIt()
         {
             Assert.Equal(1, Run(528040, null, "-uninstall", out string output));
             Assert.Contains("There is no backup files to revert to at " + FileManager.BACKUP_PATH, output);
+
+            var backupPath = FileManager.BACKUP_PATH;
+            InBrokenAppliance(() =>
+            {
+                FileManager.BACKUP_PATH = Directory.CreateDirectory("Backup").FullName;
+                try
+                {
+                    Assert.Equal(1, Run(528040, null, "-uninstall", out output));
+                    Assert.Contains("The backup files could not be restored: ", output);
+                    Assert.True(Directory.Exists(FileManager.BACKUP_PATH));
+                }
+                finally
+                {
+                    FileManager.BACKUP_PATH = backupPath;
+                }
+            });
         }
     }
 }
