@@ -66,7 +66,7 @@ namespace EvroFen
             // Strips the realm folder prefix to get a name relative to the realm, e.g.
             // D:\NorsaNo\NorsaNo0\Global.asax gives Global.asax, which is the form matched
             // against the XML file names.
-            var fileRelativePath = targetFilePath.Replace($"{APPLIANCE_PATH}{_realmName}{@"\"}", "");
+            var fileRelativePath = targetFilePath.Replace($@"{APPLIANCE_PATH}{_realmName}\", "");
 
             // A file with no entry in the XML counts as identical, because CompareFileSHA1 then
             // returns true.
@@ -258,19 +258,19 @@ namespace EvroFen
         /// </summary>
         private static void BackupRealm(string realmName)
         {
-            Directory.CreateDirectory($"{BACKUP_PATH}{@"\"}{realmName}");
+            Directory.CreateDirectory($@"{BACKUP_PATH}\{realmName}");
 
-            File.Copy($"{APPLIANCE_PATH}{realmName}{@"\"}Global.asax", $"{BACKUP_PATH}{@"\"}{realmName}{@"\"}Global.asax");
+            File.Copy($@"{APPLIANCE_PATH}{realmName}\Global.asax", $@"{BACKUP_PATH}\{realmName}\Global.asax");
 
-            File.Copy($"{APPLIANCE_PATH}{realmName}{@"\"}Global.asax.vb", $"{BACKUP_PATH}{@"\"}{realmName}{@"\"}Global.asax.vb");
+            File.Copy($@"{APPLIANCE_PATH}{realmName}\Global.asax.vb", $@"{BACKUP_PATH}\{realmName}\Global.asax.vb");
         }
 
 
         private static void RevertRealmWithBackup(string realmName)
         {           
-            File.Copy($"{BACKUP_PATH}{@"\"}{realmName}{@"\"}Global.asax", $"{APPLIANCE_PATH}{realmName}{@"\"}Global.asax", true);
+            File.Copy($@"{BACKUP_PATH}\{realmName}\Global.asax", $@"{APPLIANCE_PATH}{realmName}\Global.asax", true);
 
-            File.Copy($"{BACKUP_PATH}{@"\"}{realmName}{@"\"}Global.asax.vb", $"{APPLIANCE_PATH}{realmName}{@"\"}Global.asax.vb", true);
+            File.Copy($@"{BACKUP_PATH}\{realmName}\Global.asax.vb", $@"{APPLIANCE_PATH}{realmName}\Global.asax.vb", true);
         }
 
 

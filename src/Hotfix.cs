@@ -63,13 +63,13 @@ namespace EvroFen
                 return;
             }
 
-            if(!File.Exists($"{FileManager.APPLIANCE_PATH}NorsaNo0{@"\bin\MFC.WebApp.NorsaNo.dll"}"))
+            if(!File.Exists($@"{FileManager.APPLIANCE_PATH}NorsaNo0\bin\MFC.WebApp.NorsaNo.dll"))
             {
                 error = "This is not a NorsaNo IdP appliance. Could not find IdP version file.";
                 return;
             }
 
-            var v = FileVersionInfo.GetVersionInfo($"{FileManager.APPLIANCE_PATH}NorsaNo0{@"\bin\MFC.WebApp.NorsaNo.dll"}");
+            var v = FileVersionInfo.GetVersionInfo($@"{FileManager.APPLIANCE_PATH}NorsaNo0\bin\MFC.WebApp.NorsaNo.dll");
 
             // For example, file version 19.7 build 1 gives "19.07.01", 19.7 with any other build
             // gives "19.07", and 9.3 stays "9.3". This form must match a version build attribute
