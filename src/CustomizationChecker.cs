@@ -24,7 +24,7 @@ namespace EvroFen
                 // Called without Template, so Template is never scanned.
                 List<string> realmPaths = FileManager.ListAllRealmPaths();
 
-                Logging.Log($"Scanning current appliance for any customization(s)...");
+                Logging.Log("Scanning current appliance for any customization(s)...");
 
                 xmlDoc.LoadXml(Properties.Resources.BuildData);
 
@@ -34,8 +34,7 @@ namespace EvroFen
                 //Loop through all realm paths
                 for (int i = 0; i < realmPaths.Count; i++)
                 {
-                    // The hard-coded prefix is the same as APPLIANCE_PATH.
-                    var strRealmName = realmPaths[i].ToString().Replace(@"D:\NorsaNo\", "");
+                    var strRealmName = realmPaths[i].Replace(FileManager.APPLIANCE_PATH, "");
 
                     // Realm folders containing "norsano0" are checked against the NorsaNo0
                     // hashes; all others use NorsaNo1-x.
@@ -59,9 +58,9 @@ namespace EvroFen
                         Logging.Log("There are no customizations on the appliance. Proceeding with installation");
                 });
 
-                Logging.Log($"Waiting for customization check tasks to finish...");
+                Logging.Log("Waiting for customization check tasks to finish...");
                 allTask.Wait();
-                Logging.Log($"Done waiting for customization check tasks to finish...");
+                Logging.Log("Done waiting for customization check tasks to finish...");
             }
             catch(Exception e)
             {
@@ -73,10 +72,9 @@ namespace EvroFen
 
         private static void CheckSingleRealmCustomization(XmlDocument xmlDoc, string version, string source, string realm)
         {
-            var paths = new List<string>();
             FileManager fm = new FileManager(xmlDoc, version, source, realm);
 
-            paths = FileManager.GetFiles($"{FileManager.APPLIANCE_PATH}{realm}");
+            var paths = FileManager.GetFiles($"{FileManager.APPLIANCE_PATH}{realm}");
 
             try
             {

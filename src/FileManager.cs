@@ -117,7 +117,7 @@ namespace EvroFen
             else
             {
                 // The list is returned empty, so callers have no realms to process.
-                Logging.Log(string.Format(@"D:\NorsaNo Missing, this is not a NorsaNo Appliance"));
+                Logging.Log(@"D:\NorsaNo Missing, this is not a NorsaNo Appliance");
             }
             return paths;
         }
@@ -134,14 +134,14 @@ namespace EvroFen
             //Instantiate a queue object to put the tasks into while they are still running
             Queue<Task> taskQueue = new Queue<Task>();
 
-            Logging.Log($"Starting to backup the server's files that are affected by this hotfix..");
+            Logging.Log("Starting to backup the server's files that are affected by this hotfix..");
 
             //Loop through all realm paths
             for (int i = 0; i < paths.Count; i++)
             {
                 // The realm name is the folder name, e.g. D:\NorsaNo\NorsaNo1 gives NorsaNo1.
                 // It is declared inside the loop so each task captures its own value.
-                var strRealmName = paths[i].ToString().Replace(APPLIANCE_PATH, "");
+                var strRealmName = paths[i].Replace(APPLIANCE_PATH, "");
 
                 //Setting up the task for each realm file path that loops through all files on the appliance and copies them to a backup location
                 Task task = new Task(() => BackupRealm(strRealmName));
@@ -154,7 +154,7 @@ namespace EvroFen
             }
 
             //After all tasks from the queue are complete, the application will move forward. This effectively makes the application await asynchronous methods
-            Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (c) => { Task.WaitAll(c); Logging.Log($"Backup of hotfix files complete."); }).Wait();
+            Task.Factory.ContinueWhenAll(taskQueue.ToArray(), (c) => { Task.WaitAll(c); Logging.Log("Backup of hotfix files complete."); }).Wait();
         }
         public static bool BackupExists()
         {
@@ -175,7 +175,7 @@ namespace EvroFen
             //Loop through all realm paths
             for (int i = 0; i < paths.Count; i++)
             {
-                var strRealmName = paths[i].ToString().Replace(APPLIANCE_PATH, "");
+                var strRealmName = paths[i].Replace(APPLIANCE_PATH, "");
 
                 //Setting up the task for each realm file path that copies the files from the backup location back onto the appliance
                 Task task = new Task(() => RevertRealmWithBackup(strRealmName));
@@ -205,7 +205,7 @@ namespace EvroFen
             //Loop through all realm paths
             for (int i = 0; i < paths.Count; i++)
             {
-                var strRealmName = paths[i].ToString().Replace(APPLIANCE_PATH, "");
+                var strRealmName = paths[i].Replace(APPLIANCE_PATH, "");
 
                 Task task = new Task(() => ApplyResourcesToRealm(strRealmName, version));
 
@@ -325,7 +325,7 @@ namespace EvroFen
                 {
                     // Each hash is added with a leading comma; the split with RemoveEmptyEntries
                     // drops the empty first entry, e.g. ",abc,def" gives [abc, def].
-                    hashes = hashes + "," + file1.Attributes["sha1"].Value.ToString();
+                    hashes = hashes + "," + file1.Attributes["sha1"].Value;
                 }
             }
             else
