@@ -315,17 +315,17 @@ namespace EvroFen
             var hashes = "";
             // translate lowercases the name attribute, and the file name is lowercased too, so the
             // match ignores case. source is an element name such as NorsaNo0 or NorsaNo1-x.
-            var versionElement = xmlDoc.SelectSingleNode($"/data/version[@build='{appVersion}']/{source}/file[translate(@name, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz')='{file.ToLower()}']");
+            var fileElement = xmlDoc.SelectSingleNode($"/data/version[@build='{appVersion}']/{source}/file[translate(@name, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz')='{file.ToLower()}']");
 
-            if(versionElement != null)
+            if(fileElement != null)
             {
-                var versionNodes = xmlDoc.SelectNodes($"/data/version[@build='{appVersion}']/{source}/file[translate(@name, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz')='{file.ToLower()}']");
+                var fileNodes = xmlDoc.SelectNodes($"/data/version[@build='{appVersion}']/{source}/file[translate(@name, 'ABCDEFGHIJKLMNOPQRSTUVWXYZ', 'abcdefghijklmnopqrstuvwxyz')='{file.ToLower()}']");
 
-                foreach (XmlNode file1 in versionNodes)
+                foreach (XmlNode fileNode in fileNodes)
                 {
                     // Each hash is added with a leading comma; the split with RemoveEmptyEntries
                     // drops the empty first entry, e.g. ",abc,def" gives [abc, def].
-                    hashes = hashes + "," + file1.Attributes["sha1"].Value;
+                    hashes = hashes + "," + fileNode.Attributes["sha1"].Value;
                 }
             }
             else
