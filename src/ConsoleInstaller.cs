@@ -59,7 +59,7 @@ namespace EvroFen
             private const string InstallUsage = "  -install";
             private const string UninstallUsage = "  -uninstall";
             private const string OverrideUsage = "  -override";
-            private const string HelpUsage = "   " + "?" + " -h \t\t\tdisplay this help content\n";
+            private const string HelpUsage = "   ? -h \t\t\tdisplay this help content\n";
             private const string UsageExample = "BelveNor.exe -uninstall\n";
             public const string Usage = "Usage requires one of the 2 arguments to be presented--\n"
                 + "Flags:\n"
@@ -111,7 +111,7 @@ namespace EvroFen
                     argIndex++;
                 }
 
-                //You cannot presetn both install and uninstall
+                //You cannot present both install and uninstall
                 //You cannot combine a custom override with uninstall
                 if ((ret.install && ret.uninstall) || (ret.customOverride && ret.uninstall))
                     ret.error = "Too many parameters presented";
